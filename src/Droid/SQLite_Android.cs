@@ -5,6 +5,8 @@ using System.IO;
 using SQLite;
 using Dorriro.MobApp.SYROLIX.Services;
 
+[assembly: Dependency(typeof(Dorriro.MobApp.SYROLIX.Droid.SQLite_Android))]
+
 namespace Dorriro.MobApp.SYROLIX.Droid
 {
     public class SQLite_Android : ISQLite

@@ -17,7 +17,7 @@ namespace Dorriro.MobApp.SYROLIX.Entities
 
         #region [---CONSTANTS---]
         private const string REQUESTDATA = "EntityType:\"9011\", EntityID:\"{UserId}\", UserID:\"{UserId}\", ViewId:\"47521\"";
-        private const string SAVE_REQUEST_DATA = "{\"FirstName\":\"{FirstName}\", \"LastName\":\"{LastName}\", \"MobileNo\":\"{MobileNo}\", \"Attachment\":\"{Attachment}\", \"EntityID\":\"{EntityID}\", \"AuthenticationToken\":\"{AuthenticationToken}\",\"EntityType\":\"9011\",\"CountryID\":\"{CountryID}\",\"LocalizationId\":\"{LocalizationId}\"";
+        private const string SAVE_REQUEST_DATA = "{\"FirstName\":\"{FirstName}\", \"LastName\":\"{LastName}\", \"MobileNo\":\"{MobileNo}\", \"Attachment\":\"{Attachment}\", \"EntityID\":\"{EntityID}\", \"AuthenticationToken\":\"{AuthenticationToken}\",\"EntityType\":\"9011\",\"CountryID\":\"{CountryID}\",\"LocalizationId\":\"{LocalizationId}\"}";
         #endregion
         #region [---PRIVATE FIELDS---]
         private IAuthenticationService _AuthenticationService;

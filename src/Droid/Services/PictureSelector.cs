@@ -6,6 +6,8 @@ using Android.Provider;
 using Android.Database;
 using Dorriro.MobApp.SYROLIX.Services;
 
+[assembly: Xamarin.Forms.Dependency(typeof(Dorriro.MobApp.SYROLIX.Droid.Services.PictureSelector))]
+
 namespace Dorriro.MobApp.SYROLIX.Droid.Services
 {
     /// <summary>

@@ -1,5 +1,4 @@
 using Xamarin.Forms;
-using Dorriro.MobApp.SYROLIX.PageControllers;
 using Dorriro.MobApp.SYROLIX.ViewModels;
 using Dorriro.MobApp.SYROLIX.ViewModels.Base;
 

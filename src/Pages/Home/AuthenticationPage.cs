@@ -4,9 +4,7 @@ using Dorriro.MobApp.SYROLIX.ViewModels.Home;
 using Dorriro.MobApp.SYROLIX.Views;
 using Dorriro.MobApp.SYROLIX.Services;
 using Newtonsoft.Json;
-using Syncfusion.SfRotator.XForms;
 using Xamarin.Forms;
-using Dorriro.MobApp.SYROLIX.ViewModels.Report;
 
 namespace Dorriro.MobApp.SYROLIX.Pages.Home
 {

@@ -1,5 +1,4 @@
 using Dorriro.MobApp.SYROLIX.Pages.Base;
-using Dorriro.MobApp.SYROLIX.Resources;
 using Dorriro.MobApp.SYROLIX.ViewModels.Sales;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -1,6 +1,5 @@
 using Dorriro.MobApp.SYROLIX.Entities;
 using Dorriro.MobApp.SYROLIX.Pages.Base;
-using Dorriro.MobApp.SYROLIX.Resources;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

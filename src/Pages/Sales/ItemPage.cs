@@ -5,8 +5,6 @@ using Dorriro.MobApp.SYROLIX.Pages.Base;
 using Dorriro.MobApp.SYROLIX.ViewModels.Entities;
 using Dorriro.MobApp.SYROLIX.ViewModels.Sales;
 using Xamarin.Forms;
-using Dorriro.MobApp.SYROLIX.Utils;
-using static Dorriro.MobApp.SYROLIX.Util.AppUtils;
 using Dorriro.MobApp.SYROLIX.Views;
 using Xamarin.Forms.Xaml;
 

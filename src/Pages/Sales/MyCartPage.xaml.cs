@@ -111,11 +111,11 @@ namespace Dorriro.MobApp.SYROLIX.Pages.Sales
             DealerNamePicker.SelectedIndexChanged += (o, e) =>
                 {
                     // SelectedIndex is -1 when nothing is picked, which clears DealerName;
-                    // otherwise the index is read against DealerList, so the picker items must
-                    // keep the same order as that list.
+                    // otherwise the index is read against DealerNameList, the list the picker
+                    // shows.
                     if (DealerNamePicker.SelectedIndex > -1)
                     {
-                        ViewModel.DealerName = ViewModel.DealerList[DealerNamePicker.SelectedIndex].Value<string>("NAME");
+                        ViewModel.DealerName = ViewModel.DealerNameList[DealerNamePicker.SelectedIndex];
                     }
                     else
                     {

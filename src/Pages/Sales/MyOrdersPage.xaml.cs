@@ -1,8 +1,6 @@
-using Dorriro.MobApp.SYROLIX.Pages.Blog;
 using Dorriro.MobApp.SYROLIX.Pages.Sales;
 using Dorriro.MobApp.SYROLIX.ViewModels.Sales;
 using Xamarin.Forms;
-using Dorriro.MobApp.SYROLIX.Ledger;
 
 namespace Dorriro.MobApp.SYROLIX.Pages.Sales
 {

@@ -155,8 +155,7 @@ namespace Dorriro.MobApp.SYROLIX.ViewModels.Entities
 
                 string req = RequestData;
 
-                // Without a menu item, the refresh rate falls back to VeryLong.
-                var objects = await _DataFacade.GetJsonModelsAsync( req, ActivityText, CacheMode, CacheKey, ( RefreshRate? )( NavigationMenuItem?.RefreshRate ?? RefreshRate.VeryLong ) );
+                var objects = await DataService.EntityListAsync( new EntityListRequest { RequestData = req, DataCache = CacheMode, CacheKey = CacheKey } );
 
                 // The old records are cleared first, so a null result leaves an empty list rather
                 // than stale records.
@@ -197,7 +196,7 @@ namespace Dorriro.MobApp.SYROLIX.ViewModels.Entities
             {
                 Debug.WriteLine( ex );
 
-                await _PageNavigation.LogAndAlertExceptionAsync( ex );
+                await DisplayErrorMessage( ex );
             }
             finally
             {
@@ -222,7 +221,7 @@ namespace Dorriro.MobApp.SYROLIX.ViewModels.Entities
 
                 // Same as the normal load, except it always passes CacheStrategy.Refresh and
                 // ignores CacheMode.
-                var objects = await _DataFacade.GetJsonModelsAsync( req, ActivityText, CacheStrategy.Refresh, CacheKey, (RefreshRate?)(NavigationMenuItem?.RefreshRate ?? RefreshRate.VeryLong));
+                var objects = await DataService.EntityListAsync( new EntityListRequest { RequestData = req, DataCache = CacheStrategy.Refresh, CacheKey = CacheKey } );
 
                 Entities.Clear();
 
@@ -259,7 +258,7 @@ namespace Dorriro.MobApp.SYROLIX.ViewModels.Entities
             {
                 Debug.WriteLine( ex );
 
-                await _PageNavigation.LogAndAlertExceptionAsync( ex );
+                await DisplayErrorMessage( ex );
             }
             finally
             {
@@ -275,16 +274,15 @@ namespace Dorriro.MobApp.SYROLIX.ViewModels.Entities
         {
             try
             {
-                // The entity comes from Args under the key "Entity". When Args is null, null is
-                // posted.
-                var o = await _DataFacade.PostJMAsync( SaveRequestData, Args != null ? Args[ "Entity" ] as JsonModel : null, ActivityText );
+                // SaveRequestData is the whole record that is posted.
+                var o = await DataService.SaveEntityAsync( new SaveEntityRequest { RequestData = SaveRequestData } );
 
                 return o;
             }
             catch (Exception ex)
             {
                 Debug.WriteLine( ex );
-                _PageNavigation.LogAndAlertExceptionAsync( ex );
+                await DisplayErrorMessage( ex );
             }
 
             // Null means the save failed, and callers must handle it.

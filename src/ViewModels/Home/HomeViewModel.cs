@@ -116,9 +116,9 @@ namespace Dorriro.MobApp.SYROLIX.ViewModels.Home
 
         async Task LoadOrders(bool forceRefresh = false)
         {
-            // Orders are read through DataStore using the orders entity code, not through the base
-            // class load.
-            var entity = await DataStore.LoadEntityData(Constants.ENTITYCODE_MYORDERS, CacheMode, forceRefresh);
+            // Orders are read through DataService with this view model's request, not through the
+            // base class load.
+            var entity = await DataService.EntityListAsync(new EntityListRequest { RequestData = RequestData, DataCache = CacheMode, CacheKey = CacheKey, ForceRefresh = forceRefresh });
             // If nothing is returned, the orders already shown stay in place.
             if (entity != null)
             {

@@ -2,24 +2,13 @@ using System;
 using System.IO;
 using System.Net.Http;
 using System.Threading.Tasks;
-using Dorriro.MobApp.SYROLIX.Controls.Utils;
 using Dorriro.MobApp.SYROLIX.Models;
-using Dorriro.MobApp.SYROLIX.Models.CustomForms;
-using Dorriro.MobApp.SYROLIX.Models.CustomForms.PageHeader;
-using Dorriro.MobApp.SYROLIX.Models.CustomForms.PageHeader.Content;
 using System.Collections.Generic;
 using Dorriro.MobApp.SYROLIX.Pages.Sales;
-using Dorriro.MobApp.SYROLIX.Timers;
-using Dorriro.MobApp.SYROLIX.Util;
 using Dorriro.MobApp.SYROLIX.ViewModels.Base;
-using Dorriro.MobApp.SYROLIX.ViewModels.Inventory;
-using Dorriro.MobApp.SYROLIX.Storage.Database;
+using Dorriro.MobApp.SYROLIX.ViewModels.Entities;
 using Xamarin.Forms;
-using static Dorriro.MobApp.SYROLIX.Util.AppUtils;
-using static Dorriro.MobApp.SYROLIX.Util.CollectionUtilities;
 using string_ = System.String;
-using ValidationUtils = Dorriro.MobApp.SYROLIX.Util.ValidationUtils;
-using JSONModel = Dorriro.MobApp.SYROLIX.Models.CustomForms.JSONModel;
 using Newtonsoft.Json.Linq;
 
 namespace Dorriro.MobApp.SYROLIX.ViewModels.Sales

@@ -8,7 +8,6 @@ using System.Collections.ObjectModel;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using System.Net.Http;
-using Xamarin.Forms.Dynamic;
 using System.Runtime.CompilerServices;
 
 namespace Dorriro.MobApp.SYROLIX.ViewModels.Sales
@@ -427,27 +426,18 @@ namespace Dorriro.MobApp.SYROLIX.ViewModels.Sales
         /// </summary>
         async void PopulateDelaerList()
         {
-            JsonModel dealerResult = await this.GetDataFromService(_ObnenixEntityService.GetEntityList(DEALER_LIST_REQUESTDATA.Replace("{UserID}", _AuthenticationService.UserID.ToString())));
-
             try
             {
+                JsonModel dealerResult = await this.DataService.EntityAsync(new EntityRequest { RequestData = DEALER_LIST_REQUESTDATA.Replace("{UserID}", _AuthenticationService.UserID.ToString()) });
+
                 if (dealerResult != null)
                 {
                     //Deserialize Inner Object JSON
-                    var resultJson = JsonModel
-                        .Parse(dealerResult.Children().Select(c => c.Value<string>("ResponseJson")).FirstOrDefault()
-                            .Replace("[", string.Empty)
-                            .Replace("]", string.Empty));
+                    var resultJson = JsonModel.Parse(dealerResult.Value<string>("ResponseJson"));
 
                     //Save to Local DB
                     this._DealerList =
-                        new ObservableCollection<JsonModel>(
-                            resultJson.Children()
-                                    .Select(j =>
-                                    {
-                                        return j as JsonModel;
-                                    })
-                                    .Where(json => json != null));
+                        new ObservableCollection<JsonModel>(resultJson.GetDataRows());
                     // The names are distinct and sorted, for the picker.
                     this._DealerNameList =
                         new ObservableCollection<string>(

@@ -1,10 +1,8 @@
 using System.Net.Http;
 using System.Threading.Tasks;
-using Dorriro.MobApp.SYROLIX.Pages.Dashboard;
 using Dorriro.MobApp.SYROLIX.Statics;
 using Dorriro.MobApp.SYROLIX.ViewModels.Entities;
 using Xamarin.Forms;
-using Blog.CorePCL;
 
 namespace Dorriro.MobApp.SYROLIX.ViewModels.Sales
 {

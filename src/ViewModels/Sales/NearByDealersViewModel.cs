@@ -4,26 +4,14 @@ using System.Linq;
 using System.Net.Http;
 using System.Net.NetworkInformation;
 using System.Threading.Tasks;
-using Dorriro.MobApp.SYROLIX.Controls.Utils;
 using Dorriro.MobApp.SYROLIX.Dialogs;
 using Dorriro.MobApp.SYROLIX.Models;
-using Dorriro.MobApp.SYROLIX.Models.CustomForms;
-using Dorriro.MobApp.SYROLIX.Models.CustomForms.PageHeader;
-using Dorriro.MobApp.SYROLIX.Models.CustomForms.PageHeader.Content;
 using Dorriro.MobApp.SYROLIX.Pages.Base;
-using Dorriro.MobApp.SYROLIX.Timers;
-using Dorriro.MobApp.SYROLIX.Util;
 using Dorriro.MobApp.SYROLIX.ViewModels.Base;
-using Dorriro.MobApp.SYROLIX.ViewModels.Customers;
 using Dorriro.MobApp.SYROLIX.ViewModels.Entities;
-using Dorriro.MobApp.SYROLIX.ViewModels.Forms;
-using Dorriro.MobApp.SYROLIX.ViewModels.Inventory;
-using Dorriro.MobApp.SYROLIX.Storage.Database;
 using Xamarin.Forms;
 using Newtonsoft.Json.Linq;
-using static Dorriro.MobApp.SYROLIX.Util.AppUtils;
 using string_ = System.String;
-using ValidationUtils = Dorriro.MobApp.SYROLIX.Util.ValidationUtils;
 
 namespace Dorriro.MobApp.SYROLIX.ViewModels.Sales
 {

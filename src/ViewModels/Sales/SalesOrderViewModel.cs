@@ -142,7 +142,7 @@ namespace Dorriro.MobApp.SYROLIX.ViewModels.Sales
         {
             try
             {
-                var responseParser = await LoadModelAsync(JsonModel.Parse(DEALER_REQUESTDATA.Replace("{UserID}", _AuthenticationService.UserID)));
+                var responseParser = await DataService.EntityAsync(new EntityRequest { RequestData = DEALER_REQUESTDATA.Replace("{UserID}", _AuthenticationService.UserID.ToString()) });
                 if (responseParser == null)
                     return;
                 var oModel = JsonModel.Parse(responseParser.Value<string>("ResponseJson"));
