@@ -1,9 +1,11 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Threading;
 using Android.App;
 using Dorriro.MobApp.SYROLIX.Droid;
@@ -22,13 +24,8 @@ namespace Dorriro.Tests
     /// </summary>
     static class Phone
     {
-        static readonly string Home = Path.Combine(Path.GetTempPath(), "dorriro-tests-" + Guid.NewGuid().ToString("N"));
-
         static Phone()
         {
-            // The app's files go to the documents folder of the phone's home.
-            Directory.CreateDirectory(Path.Combine(Home, "Documents"));
-            Environment.SetEnvironmentVariable("HOME", Home);
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
             int port = ((IPEndPoint)listener.LocalEndpoint).Port;
@@ -39,11 +36,14 @@ namespace Dorriro.Tests
         }
 
         /// <summary>
-        /// A phone on which the app was never used: no local database.
+        /// A phone on which the app was never used: a new home, whose documents folder gets the
+        /// app's files.
         /// </summary>
         public static void Wipe()
         {
-            File.Delete(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "ObritiaGlobalSQLite"));
+            var home = Path.Combine(Path.GetTempPath(), "dorriro-tests", Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(home, "Documents"));
+            Environment.SetEnvironmentVariable("HOME", home);
         }
 
         /// <summary>
@@ -51,7 +51,38 @@ namespace Dorriro.Tests
         /// </summary>
         public static MainActivity Start()
         {
+            // As in a new process, DependencyService holds none of the last start's services.
+            var dependencyService = typeof(DependencyService);
+            var flags = BindingFlags.Static | BindingFlags.NonPublic;
+            dependencyService.GetField("s_initialized", flags).SetValue(null, false);
+            ((IList)dependencyService.GetField("DependencyTypes", flags).GetValue(null)).Clear();
+            ((IDictionary)dependencyService.GetField("DependencyImplementations", flags).GetValue(null)).Clear();
             return Activity.Launch<MainActivity>();
+        }
+
+        /// <summary>
+        /// Registers a new user of India, speaking English, with the password "secret1"; returns
+        /// the email.
+        /// </summary>
+        public static string NewUser()
+        {
+            Wipe();
+            Start();
+            var email = "user." + Guid.NewGuid().ToString("N") + "@example.com";
+            var detail = new Dorriro.MobApp.SYROLIX.Models.UserDetailModel { FirstName = "Asha", LastName = "Rao", EmailId = email, MobileNo = "5550123", Password = "secret1", Country = "1", Language = "1" };
+            Assert.True(DependencyService.Get<Dorriro.MobApp.SYROLIX.IAuthenticationService>().Register(detail).Result);
+            return email;
+        }
+
+        /// <summary>
+        /// The user opens an item of the home page's menu; returns the page it opens.
+        /// </summary>
+        public static Page OpenMenuItem(string title)
+        {
+            var home = Wait(() => Shown as Dorriro.MobApp.SYROLIX.Pages.Home.HomePage);
+            var menu = Descendants(home).OfType<ListView>().Last();
+            TapRow(menu, Dorriro.MobApp.SYROLIX.MainMenu.MenuItems.First(m => m.Title == title));
+            return Wait(() => Shown == home ? null : Shown);
         }
 
         /// <summary>
@@ -91,7 +122,15 @@ namespace Dorriro.Tests
 
         public static List<Alert> Alerts => Screen.Alerts;
 
-        public static string LastAlert => Wait(() => Screen.Alerts.LastOrDefault())?.Message;
+        /// <summary>
+        /// The user does something that ends in an alert; returns the alert's message.
+        /// </summary>
+        public static string AlertAfter(Action action)
+        {
+            int before = Screen.Alerts.Count;
+            action();
+            return Wait(() => Screen.Alerts.Count > before ? Screen.Alerts.Last().Message : null);
+        }
 
         /// <summary>
         /// Waits up to ten seconds for the probe to give a value (non-null, not false).

@@ -268,6 +268,8 @@ namespace Xamarin.Forms.Platform.Android
 
         static void Watch(Element element)
         {
+            foreach (Element child in ((IElementController)element).LogicalChildren)
+                Watch(child);
             if (element is Page page)
                 page.IsPlatformEnabled = true;
             if (element is NavigationPage navigationPage && WatchedPages.Add(navigationPage))
