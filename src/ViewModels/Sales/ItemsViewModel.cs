@@ -136,10 +136,9 @@ namespace Dorriro.MobApp.SYROLIX.ViewModels.Sales
         /// <param name="modelId"></param>
         public ItemsViewModel(Page ownerPage, int modelId) : base(ownerPage)
         {
-            // Init runs on a pool thread, so the constructor returns first. RequestData reads
-            // _AuthenticationService, which Init sets, so RequestData must not be read before Init
-            // has run.
-            Task.Factory.StartNew(async () => await Init(modelId));
+            // Init sets the services and the model before its first await, so RequestData can be
+            // read as soon as the constructor returns; the category lists then load on their own.
+            _ = Init(modelId);
         }
 
         public async Task ApplySearchFilter()
