@@ -142,7 +142,7 @@ namespace Dorriro.Tests
             Descendants(RowView(Named<ListView>(cart, "EntityListView"), 1)).OfType<Switch>().Single().IsToggled = true;
             Assert.True(Named<View>(cart, "DeleteLayout").IsVisible);
             Named<Button>(cart, "DeleteButton").SendClicked();
-            Wait(() => Rows(cart).Count == 2);
+            Wait(() => Descendants(cart).OfType<Label>().Any(l => l.Text == "Parts: 2"));
             Assert.Equal("Please select the delaer you want to raise order to.", AlertAfter(submit.SendClicked));
             Pick(Named<Picker>(cart, "DealerNamePicker"), "Central Spares");
             Assert.Contains("4 Market Street, Pune", Descendants(cart).OfType<Label>().Select(l => l.Text));
@@ -172,8 +172,8 @@ namespace Dorriro.Tests
             var cart = (MyCartPage)OpenMenuItem("My Cart");
             Assert.Empty(Named<Picker>(cart, "DealerNamePicker").Items);
             Assert.Equal("Please select the delaer you want to raise order to.", AlertAfter(Named<Button>(cart, "SubmitButton").SendClicked));
-            Descendants(RowView(Named<ListView>(cart, "EntityListView"), 0)).OfType<Switch>().Single().IsToggled = true;
-            Named<Button>(cart, "DeleteButton").SendClicked();
+            var cell = (ViewCell)((ITemplatedItemsView<Cell>)Named<ListView>(cart, "EntityListView")).TemplatedItems[0];
+            ((IMenuItemController)cell.ContextActions.Single(a => a.Text == "Delete")).Activate();
             Wait(() => Rows(cart).Count == 0);
         }
 

@@ -23,9 +23,14 @@ namespace Dorriro.MobApp.SYROLIX.Models
 
             onChanging?.Invoke(value);
             backingStore = value;
-            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+            OnPropertyChanged(propertyName);
             onChanged?.Invoke();
             return true;
+        }
+
+        public virtual void OnPropertyChanged(string propertyName)
+        {
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
         }
     }
 }

@@ -7,10 +7,6 @@ namespace Dorriro.MobApp.SYROLIX.Services
     /// </summary>
     public interface IPortalRestService
     {
-        bool IsAuthenticated { get; }
-
-        string AuthenticationToken { get; }
-
         void SetAuthenticated(bool isAuthenticated, string authenticationToken);
 
         Task<LoginResponse> LoginAsync(LoginRequest request);

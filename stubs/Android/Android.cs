@@ -216,13 +216,6 @@ namespace Android.App
     {
         readonly Stack<int> _PendingRequests = new Stack<int>();
 
-        public int ThemeResId { get; private set; }
-
-        /// <summary>
-        /// The request codes of the activities started for a result and not yet answered.
-        /// </summary>
-        public IReadOnlyCollection<int> PendingRequests => _PendingRequests;
-
         /// <summary>
         /// What Android does when the user starts the app: creates the activity and runs OnCreate.
         /// </summary>
@@ -233,9 +226,11 @@ namespace Android.App
             return activity;
         }
 
+        /// <summary>
+        /// The stand-in draws nothing, so a theme changes nothing.
+        /// </summary>
         public void SetTheme(int resId)
         {
-            ThemeResId = resId;
         }
 
         protected virtual void OnCreate(Bundle savedInstanceState)

@@ -163,10 +163,6 @@ namespace Xamarin.Forms.Platform.Android
 
         public static int ToolbarResource { get; set; }
 
-        protected override void OnCreate(Bundle savedInstanceState)
-        {
-        }
-
         /// <summary>
         /// Starts the app and shows its main page.
         /// </summary>

@@ -1,17 +1,15 @@
 using System;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
+using Dorriro.MobApp.SYROLIX.Models;
 using Dorriro.MobApp.SYROLIX.Services;
 using Xamarin.Forms;
 
 namespace Dorriro.MobApp.SYROLIX.ViewModels.Base
 {
     /// <summary>
-    /// Screen logic of one page: change notification, the page's alerts and the portal service.
+    /// Screen logic of one page: its bindable state, the page's alerts and the portal service.
     /// </summary>
-    public class BaseViewModel : INotifyPropertyChanged
+    public class BaseViewModel : BaseModel
     {
         string _Title;
         string _Icon;
@@ -22,8 +20,6 @@ namespace Dorriro.MobApp.SYROLIX.ViewModels.Base
             OwnerPage = ownerPage;
             DataService = DependencyService.Get<IPortalRestService>();
         }
-
-        public event PropertyChangedEventHandler PropertyChanged;
 
         public Page OwnerPage { get; private set; }
 
@@ -47,26 +43,6 @@ namespace Dorriro.MobApp.SYROLIX.ViewModels.Base
         {
             get { return _IsBusy; }
             set { SetProperty(ref _IsBusy, value); }
-        }
-
-        /// <summary>
-        /// An equal value changes nothing; otherwise the value is stored, the change announced and
-        /// onChanged run.
-        /// </summary>
-        protected bool SetProperty<T>(ref T backingStore, T value, [CallerMemberName] string propertyName = "", Action onChanged = null)
-        {
-            if (EqualityComparer<T>.Default.Equals(backingStore, value))
-                return false;
-
-            backingStore = value;
-            OnPropertyChanged(propertyName);
-            onChanged?.Invoke();
-            return true;
-        }
-
-        public virtual void OnPropertyChanged(string propertyName)
-        {
-            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
         }
 
         public Task DisplayErrorMessage(Exception exception)
