@@ -15,7 +15,6 @@ namespace Dorriro.MobApp.SYROLIX
     /// </summary>
     public enum CustomPageType
     {
-        None,
         MyCart,
         MyOrders,
         NearByDealers,

@@ -71,7 +71,5 @@ namespace Dorriro.MobApp.SYROLIX
     public class RegisterResponse
     {
         public bool IsRequestSuccessful { get; set; }
-
-        public string Error { get; set; }
     }
 }

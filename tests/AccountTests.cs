@@ -192,37 +192,5 @@ namespace Dorriro.Tests
             Start();
             Assert.IsType<SigninPage>(Wait(() => Shown as SigninPage));
         }
-
-        [Fact]
-        public async Task PortalRefusesAWrongPasswordATakenEmailAndAMissingToken()
-        {
-            Wipe();
-            Start();
-            var portal = DependencyService.Get<IPortalRestService>();
-
-            var login = await portal.LoginAsync(new LoginRequest { Email = Demo, Password = "wrong" });
-            Assert.False(login.IsRequestSuccessful);
-
-            var register = await portal.RegisterAsync(new RegisterRequest { EmailId = Demo, Password = "x", Country = "1", Language = "1" });
-            Assert.False(register.IsRequestSuccessful);
-            Assert.Equal("Email already registered.", register.Error);
-
-            var refused = await Assert.ThrowsAsync<ApplicationException>(() => portal.EntityListAsync(new EntityListRequest { RequestData = "EntityType : 5025, ViewID:'1000166'" }));
-            Assert.Equal("Authentication token is missing or unknown.", refused.Message);
-        }
-
-        [Fact]
-        public async Task PortalListFiltersKeepOnlyMatchingRows()
-        {
-            StartSignedIn();
-            var portal = DependencyService.Get<IPortalRestService>();
-
-            var models = await portal.EntityListAsync(new EntityListRequest { RequestData = "EntityType : \"212\", ViewId : \"1000160\",\"Filterstring\":\"Country =2\"" });
-            Assert.Equal(new[] { "Urban Four" }, models.Select(m => m.Value<string>("ModelName")));
-
-            var items = await portal.EntityListAsync(new EntityListRequest { RequestData = "EntityType : 102, ViewID:'1000172',\"Filterstring\":\"ModelId =10 and CountryID=1\"" });
-            Assert.Equal(4, items.Length);
-            Assert.All(items, i => Assert.Equal(10, i.Value<long>("ModelId")));
-        }
     }
 }

@@ -211,8 +211,10 @@ namespace Dorriro.Tests
             var list = Wait(() => Shown as EntityListPage);
             Assert.Equal(new[] { "Engine", "Brakes" }, Wait(() => Descendants(list).OfType<ListView>().Single().ItemsSource.Cast<object>().ToList() is var r && r.Count > 0 ? r : null).Select(r => Text(r, "Name")));
 
-            await items.NavigateAsync(new NavigationMenuItem { Title = "Profile", PageType = PageType.Entity });
-            Assert.Equal("Profile", Wait(() => Shown as EntityPage).Title);
+            await items.NavigateAsync(new NavigationMenuItem { Title = "Part", PageType = PageType.Entity, RequestData = "EntityType : 102, EntityID : 101" });
+            var part = Wait(() => Shown as EntityPage);
+            Assert.Equal("Part", part.Title);
+            Assert.Contains("Head Gasket", Wait(() => Descendants(part).OfType<Label>().Single().Text));
         }
 
         static List<object> Rows(Page page, string listName = "EntityListView")

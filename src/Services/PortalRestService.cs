@@ -15,8 +15,8 @@ namespace Dorriro.MobApp.SYROLIX.Services
 {
     public class PortalRestService : IPortalRestService
     {
-        // The setting PORTAL_REST_URL points the app at another portal, such as the stand-in on
-        // this machine; without it the app posts to the portal's own address.
+        // The setting PORTAL_REST_URL points the app at another portal, such as the portal
+        // stand-in (stubs/PortalServer); without it the app posts to the portal's own address.
         private static string RestUrl = Environment.GetEnvironmentVariable("PORTAL_REST_URL") ?? "https://portal-api.example/api/portalentity";
         private static string RequestStructure = "{Action:'{Action}', RequestData:{RequestData}}";
 

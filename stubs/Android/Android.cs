@@ -133,16 +133,7 @@ namespace Android.Content
 
         public Intent(string action)
         {
-            Action = action;
         }
-
-        public string Action { get; }
-
-        public string Type { get; private set; }
-
-        public Intent Target { get; private set; }
-
-        public string Title { get; private set; }
 
         /// <summary>
         /// The picked content, in a result.
@@ -151,13 +142,12 @@ namespace Android.Content
 
         public Intent SetType(string type)
         {
-            Type = type;
             return this;
         }
 
         public static Intent CreateChooser(Intent target, string title)
         {
-            return new Intent("android.intent.action.CHOOSER") { Target = target, Title = title };
+            return new Intent("android.intent.action.CHOOSER");
         }
     }
 

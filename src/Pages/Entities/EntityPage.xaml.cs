@@ -16,6 +16,9 @@ namespace Dorriro.MobApp.SYROLIX.Pages.Entities
         protected override void OnAppearing()
         {
             base.OnAppearing();
+            if (ViewModel.IsInitialized) return;
+            ViewModel.LoadEntityCommand.Execute(null);
+            ViewModel.IsInitialized = true;
         }
 
         private void Init(NavigationMenuItem menuItem, Page ownerPage)
