@@ -118,7 +118,7 @@ namespace Dorriro.Tests
             var settings = (UserSettingsPage)OpenMenuItem("User Settings");
             var country = Named<Picker>(settings, "CountryValueLabel");
             Assert.Equal("India", Wait(() => country.SelectedItem as string));
-            Assert.Equal("English", Named<Picker>(settings, "LanguageValueLabel").SelectedItem);
+            Assert.Equal("English", Wait(() => Named<Picker>(settings, "LanguageValueLabel").SelectedItem as string));
 
             Entries(settings)[0].Text = "Ravi";
             Pick(country, "Nepal");
@@ -127,6 +127,7 @@ namespace Dorriro.Tests
             settings.Navigation.PopAsync();
             settings = (UserSettingsPage)OpenMenuItem("User Settings");
             Assert.Equal("Nepal", Wait(() => Named<Picker>(settings, "CountryValueLabel").SelectedItem as string));
+            Assert.Equal("English", Wait(() => Named<Picker>(settings, "LanguageValueLabel").SelectedItem as string));
             Assert.Equal("Ravi", Entries(settings)[0].Text);
 
             Entries(settings)[1].Text = "";
