@@ -37,13 +37,16 @@ namespace Dorriro.MobApp.SYROLIX
         /// </summary>
         public void CleanDatabase()
         {
-            database.DropTable<SaleOrderModel>();
-            database.DropTable<AuthenticationModel>();
-            database.DropTable<CacheModel>();
+            lock (locker)
+            {
+                database.DropTable<SaleOrderModel>();
+                database.DropTable<AuthenticationModel>();
+                database.DropTable<CacheModel>();
 
-            database.CreateTable<SaleOrderModel>();
-            database.CreateTable<AuthenticationModel>();
-            database.CreateTable<CacheModel>();
+                database.CreateTable<SaleOrderModel>();
+                database.CreateTable<AuthenticationModel>();
+                database.CreateTable<CacheModel>();
+            }
         }
 
         public IEnumerable<T> GetRows<T>() where T : IDatabaseBaseModel, new()

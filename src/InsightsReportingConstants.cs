@@ -16,17 +16,17 @@ namespace Dorriro.MobApp.SYROLIX
         {
         }
         public const string PAGE_LOGIN = "Login Page";
-        public const string PAGE_REGISTER = "Login Page";
-        public const string PAGE_HOME = "Login Page";
+        public const string PAGE_REGISTER = "Register Page";
+        public const string PAGE_HOME = "Home Page";
         public const string PAGE_MENU = "Menu Page";
-        public const string PAGE_CHANGE_PASSWORD = "Login Page";
-        public const string PAGE_NEAR_BY_DEALERS = "Login Page";
-        public const string PAGE_USER_SETTINGS = "Login Page";
-        public const string PAGE_ITEM_LIST = "Login Page";
-        public const string PAGE_ITEM_PAGE = "Login Page";
-        public const string PAGE_MYCART = "Login Page";
-        public const string PAGE_MYORDERS = "Login Page";
-        public const string PAGE_SALESORDER = "Login Page";
+        public const string PAGE_CHANGE_PASSWORD = "Change Password Page";
+        public const string PAGE_NEAR_BY_DEALERS = "Near By Dealers Page";
+        public const string PAGE_USER_SETTINGS = "User Settings Page";
+        public const string PAGE_ITEM_LIST = "Item List Page";
+        public const string PAGE_ITEM_PAGE = "Item Page";
+        public const string PAGE_MYCART = "My Cart Page";
+        public const string PAGE_MYORDERS = "My Orders Page";
+        public const string PAGE_SALESORDER = "Sales Order Page";
         /// <summary>
         /// Each TIME_ value names one timed operation; keep them distinct so timings of different
         /// operations are not merged.

@@ -135,7 +135,7 @@ namespace Dorriro.Tests
         }
 
         [Fact]
-        public void PickingAPictureShowsItOnUserSettingsAndACancelChangesNothing()
+        public void PickingAPictureShowsItOnUserSettingsAndACancelOrAMissingPictureChangesNothing()
         {
             StartSignedIn(NewUser(), "secret1");
             var settings = (UserSettingsPage)OpenMenuItem("User Settings");
@@ -146,6 +146,11 @@ namespace Dorriro.Tests
 
             Tap(picture);
             MainActivity.DefaultActivity.FinishActivityForResult(Result.Canceled, null);
+            Assert.Same(shown, picture.Source);
+
+            Tap(picture);
+            var gone = Android.Net.Uri.Parse("content://com.android.providers.media.documents/document/image:404");
+            MainActivity.DefaultActivity.FinishActivityForResult(Result.Ok, new Intent(null) { Data = gone });
             Assert.Same(shown, picture.Source);
 
             Tap(picture);

@@ -159,7 +159,7 @@ namespace Dorriro.Tests
         }
 
         [Fact]
-        public void CartStaysUsableWhenTheDealersFailToLoad()
+        public void HomeAndCartStayUsableWhenThePortalRefusesTheStoredSignIn()
         {
             StartSignedIn(NewUser(), "secret1");
             AddRow(OpenModel("Roadster 150"), "Piston Kit");
@@ -167,9 +167,13 @@ namespace Dorriro.Tests
             var signIn = database.GetRows<AuthenticationModel>().Single();
             signIn.AuthenticationToken = "expired";
             database.UpdateRow(signIn);
+            database.DeleteCache("MYORDERS-" + signIn.UserID);
 
             Start();
+            var refused = "Something went wrong." + Environment.NewLine + "Authentication token is missing or unknown.";
+            Assert.Equal(refused, Wait(() => Alerts.LastOrDefault()?.Message));
             var cart = (MyCartPage)OpenMenuItem("My Cart");
+            Assert.Equal(new[] { refused, refused }, Wait(() => Alerts.Count == 2 ? Alerts.Select(a => a.Message).ToList() : null));
             Assert.Empty(Named<Picker>(cart, "DealerNamePicker").Items);
             Assert.Equal("Please select the delaer you want to raise order to.", AlertAfter(Named<Button>(cart, "SubmitButton").SendClicked));
             var cell = (ViewCell)((ITemplatedItemsView<Cell>)Named<ListView>(cart, "EntityListView")).TemplatedItems[0];

@@ -112,8 +112,8 @@ namespace Dorriro.MobApp.SYROLIX.Entities
             await base.ExecuteLoadEntityCommand();
             // Waits for the country and language lists, since PopulateEntityDetails needs them to
             // turn stored IDs into names. Both loaders catch their own errors, so this task does
-            // not fault from them.
-            await dataSourceTask.ContinueWith(T => PopulateEntityDetails());
+            // not fault from them. The details are set on the main thread, as the page binds them.
+            await dataSourceTask.ContinueWith(T => Device.InvokeOnMainThreadAsync(PopulateEntityDetails)).Unwrap();
         }
 
 
@@ -189,12 +189,12 @@ namespace Dorriro.MobApp.SYROLIX.Entities
                         UserImage = ImageSource.FromFile(filepath);
                 };
             }
-            // StartNew with an async lambda yields a Task<Task>; Unwrap makes dataSourceTask
-            // finish only after both lists have loaded, countries first.
-            dataSourceTask = Task.Factory.StartNew(async () => {
+            // The lists load on the main thread, as the page binds them; dataSourceTask finishes
+            // only after both lists have loaded, countries first.
+            dataSourceTask = Device.InvokeOnMainThreadAsync(async () => {
                 await LoadCountryList();
                 await LoadLanguageList();
-            }).Unwrap();
+            });
         }
 
 

@@ -52,32 +52,45 @@ namespace Dorriro.MobApp.SYROLIX.Droid.Services
 
         /// <summary>
         /// The first query reads an id from the picked row; the second looks it up in MediaStore
-        /// images and returns its Data column.
+        /// images and returns its Data column. A row or column that is not there gives null, which
+        /// OnPictureSelected's handlers ignore.
         /// </summary>
         private string GetRealPathFromUri(Android.Net.Uri contentUri)
         {
-            var cursor = MainActivity.DefaultActivity.ContentResolver.Query(contentUri, null, null, null, null);
-            cursor.MoveToFirst();
-            var resultPath = cursor.GetString(0);
+            ICursor cursor = null;
+            try
+            {
+                cursor = MainActivity.DefaultActivity.ContentResolver.Query(contentUri, null, null, null, null);
+                cursor.MoveToFirst();
+                var resultPath = cursor.GetString(0);
 
-            // Ids may carry a type prefix, e.g. "image:42" becomes "42".
-            if (resultPath.Contains(":"))
-                resultPath = resultPath.Split(':')[1];
+                // Ids may carry a type prefix, e.g. "image:42" becomes "42".
+                if (resultPath.Contains(":"))
+                    resultPath = resultPath.Split(':')[1];
 
-            cursor.Close();
+                cursor.Close();
 
-            cursor = MainActivity.DefaultActivity.ContentResolver.Query(
-                MediaStore.Images.Media.ExternalContentUri,
-                null,
-                "_id = ? ",
-                new String[] { resultPath },
-                null
-            );
-            cursor.MoveToFirst();
-            string path = cursor.GetString(cursor.GetColumnIndex(MediaStore.MediaColumns.Data));
-            cursor.Close();
+                cursor = MainActivity.DefaultActivity.ContentResolver.Query(
+                    MediaStore.Images.Media.ExternalContentUri,
+                    null,
+                    "_id = ? ",
+                    new String[] { resultPath },
+                    null
+                );
+                cursor.MoveToFirst();
+                string path = cursor.GetString(cursor.GetColumnIndex(MediaStore.MediaColumns.Data));
 
-            return path;
+                return path;
+            }
+            catch (Exception)
+            {
+                return null;
+            }
+            finally
+            {
+                // Closes the cursor that is open, also when a read fails.
+                cursor?.Close();
+            }
         }
     }
 }

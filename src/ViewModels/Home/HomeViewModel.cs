@@ -116,20 +116,28 @@ namespace Dorriro.MobApp.SYROLIX.ViewModels.Home
 
         async Task LoadOrders(bool forceRefresh = false)
         {
-            // Orders are read through DataService with this view model's request, not through the
-            // base class load.
-            var entity = await DataService.EntityListAsync(new EntityListRequest { RequestData = RequestData, DataCache = CacheMode, CacheKey = CacheKey, ForceRefresh = forceRefresh });
-            // If nothing is returned, the orders already shown stay in place.
-            if (entity != null)
+            try
             {
-                Orders = new ObservableCollection<OrderDetail>(entity.Select(e => new OrderDetail
+                // Orders are read through DataService with this view model's request, not through the
+                // base class load.
+                var entity = await DataService.EntityListAsync(new EntityListRequest { RequestData = RequestData, DataCache = CacheMode, CacheKey = CacheKey, ForceRefresh = forceRefresh });
+                // If nothing is returned, the orders already shown stay in place.
+                if (entity != null)
                 {
-                    OrderID = e.Value<string>("OrderID"),
-                    ImportedDate = e.Value<DateTime>("ImportedDate"),
-                    Name = e.Value<string>("Name"),
-                    ItemCount = e.Value<long>("ItemCount"),
-                    TotalQty = e.Value<long>("TotalQty")
-                }));
+                    Orders = new ObservableCollection<OrderDetail>(entity.Select(e => new OrderDetail
+                    {
+                        OrderID = e.Value<string>("OrderID"),
+                        ImportedDate = e.Value<DateTime>("ImportedDate"),
+                        Name = e.Value<string>("Name"),
+                        ItemCount = e.Value<long>("ItemCount"),
+                        TotalQty = e.Value<long>("TotalQty")
+                    }));
+                }
+            }
+            catch (Exception ex)
+            {
+                // A failed load is alerted as in the base class; the orders shown stay in place.
+                await DisplayErrorMessage(ex);
             }
         }
 

@@ -344,12 +344,15 @@ namespace Dorriro.MobApp.SYROLIX.ViewModels.Sales
         /// </summary>
         protected async virtual void OnDealerIdChanged()
         {
+            // The lines are copied here, on the caller's thread, so edits to the cart cannot race
+            // the loop below.
+            var orderLines = this.OrderLines.ToList();
             await Task.Factory.StartNew(() =>
             {
                 //Also update the dealer for each item we try to put to cart
                 //Only for those which do not  match their dealer
                 List<SaleOrderModel> orderLinesToUpdate = new List<SaleOrderModel>();
-                foreach (SaleOrderModel orderLine in this.OrderLines)
+                foreach (SaleOrderModel orderLine in orderLines)
                 {
                     if (orderLine.CompanyId != this._DealerId)
                     {
@@ -411,10 +414,9 @@ namespace Dorriro.MobApp.SYROLIX.ViewModels.Sales
                 var orderLinesFromBackup = _Database.GetRows<SaleOrderModel>();
                 foreach (var orderLine in orderLinesFromBackup)
                     this._Database.DeleteRow<SaleOrderModel>(orderLine.ID);
-
-                //Clear Backing List
-                this.OrderLines.Clear();
             });
+            //Clear Backing List, after the await so on the caller's (main) thread
+            this.OrderLines.Clear();
             //Myorders are loaded offline using cached data
             this.DataService.RemoveFromCache("MYORDERS-" + this._AuthenticationService.UserID.ToString());
         }
@@ -422,7 +424,7 @@ namespace Dorriro.MobApp.SYROLIX.ViewModels.Sales
         /// <summary>
         /// This is async void, started from the constructor, so the dealer lists fill in after
         /// construction. The fields are assigned directly, so only DealerNameList raises a change.
-        /// Any exception leaves both lists as they were.
+        /// Any exception leaves both lists as they were and is shown in an alert.
         /// </summary>
         async void PopulateDelaerList()
         {
@@ -449,9 +451,9 @@ namespace Dorriro.MobApp.SYROLIX.ViewModels.Sales
                 }
 
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                await DisplayErrorMessage(ex);
             }
         }
 
